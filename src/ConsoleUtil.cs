@@ -1,0 +1,22 @@
+using System;
+
+namespace D500point4
+{
+    class ConsoleUtil
+    {
+        //是否打印日志
+        public static bool flag = true;
+        /// <summary>
+        /// Nothing is written while flag is false; clearing it silences every log call in the
+        /// program.
+        /// </summary>
+        public static void Log(String content)
+        {
+            //是否打印日志
+            if (flag)
+            {
+                Console.WriteLine("--------Log>>>>>> " + content);
+            }
+        }
+    }
+}
