@@ -1044,7 +1044,7 @@ namespace D500point4
             if (isReady)
             {
                 byte[] data = new byte[5];
-                data[0] = ri.RouterStyle == Device_AccesType.IP_ADDR ? (byte) 0 : (byte) 1;
+                data[0] = ri.RouterStyle == Device_AccesType.Serial_Port ? (byte) 0 : (byte) 1;
                 if (data[0] == 1)
                 {
                     string[] ips = ri.RouterAddr.Split('.');
@@ -1070,7 +1070,7 @@ namespace D500point4
             if (isReady)
             {
                 byte[] data = new byte[5];
-                data[0] = (ri.RouterStyle == Device_AccesType.IP_ADDR ? (byte) 0 : (byte) 1);
+                data[0] = (ri.RouterStyle == Device_AccesType.Serial_Port ? (byte) 0 : (byte) 1);
                 if (data[0] == 1)
                 {
                     string[] ips = ri.RouterAddr.Split('.');
@@ -1097,7 +1097,7 @@ namespace D500point4
             if (isReady)
             {
                 byte[] data = new byte[5];
-                data[0] = (ri.RouterStyle == Device_AccesType.IP_ADDR ? (byte)0 : (byte)1);
+                data[0] = (ri.RouterStyle == Device_AccesType.Serial_Port ? (byte)0 : (byte)1);
                 if (data[0] == 1)
                 {
                     string[] ips = ri.RouterAddr.Split('.');
