@@ -100,6 +100,18 @@ namespace D500point4.Tests
         }
 
         [Fact]
+        public void ScanFrameOverTheSearchLinkCarriesTheAddress()
+        {
+            // As TCPCC_Fast_Connect_Handle_Event sends it through Data.sendCMD_scanD500_NET: the
+            // network form, 1 then the four octets.
+            CMDSender.sendCMD_SCAND500(new byte[] { 1, 127, 0, 0, 1 }, client, devp);
+
+            byte[] frame = receive(24);
+            assertFrame(frame, MainWindow.D1000_4_APPID);
+            Assert.Equal(new byte[] { 1, 127, 0, 0, 1 }, frame[11..16]);
+        }
+
+        [Fact]
         public void WithoutClientNothingIsSent()
         {
             CMDSender.sendCMD_GAIN(new byte[] { 0, 1 }, null, devp);
