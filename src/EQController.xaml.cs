@@ -30,8 +30,6 @@ namespace D500point4
         private SpinnerControl[] gainSpin = new SpinnerControl[BAND_COUNT];
         private SpinnerControl[] qSpin = new SpinnerControl[BAND_COUNT];
         private CSwitcher[] bypassBtn = new CSwitcher[BAND_COUNT];
-        // Set while the controls are shown from m_eqEdit, so that no change is raised.
-        private bool updating;
 
         public EQController()
         {
@@ -90,9 +88,7 @@ namespace D500point4
         public void updateGUI_withEqindex(int eqindex)
         {
             EQEdit eq = m_eqEdit[eqindex];
-            updating = true;
             filterBox[eqindex].setSelectindex(eq.eq_Filterindex);
-            updating = false;
             freqSpin[eqindex].Value = eq.eq_freqindex;
             freqSpin[eqindex].valueTxt = FFTConstaint.FreqTable[eq.eq_freqindex] + "Hz";
             gainSpin[eqindex].Value = eq.eq_gainindex;
@@ -108,7 +104,7 @@ namespace D500point4
         private void filter_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             TComboBox box = (TComboBox)sender;
-            if (updating || box.SelectedIndex < 0)
+            if (box.SelectedIndex < 0)
                 return;
             int band = (int)box.Tag;
             m_eqEdit[band].eq_Filterindex = (byte)box.SelectedIndex;

@@ -123,11 +123,25 @@ namespace Lib.Controls
         }
     }
 
+    /// <summary>
+    /// A combo box whose setSelectindex selects without raising SelectionChanged.
+    /// </summary>
     public class TComboBox : ComboBox
     {
+        private bool settingFromCode;
+
         public void setSelectindex(int index)
         {
+            settingFromCode = true;
             SelectedIndex = index;
+            settingFromCode = false;
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            if (settingFromCode)
+                e.Handled = true;
+            base.OnSelectionChanged(e);
         }
     }
 
