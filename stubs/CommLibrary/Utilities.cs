@@ -80,7 +80,7 @@ namespace CommLibrary
                 File.WriteAllBytes(path, data);
                 return true;
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 return false;
             }
