@@ -3,6 +3,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using CommLibrary;
 
@@ -48,7 +49,7 @@ namespace Library_For_All.Communication_Class
                 try
                 {
                     await client.ConnectAsync(address, port);
-                    Connect_Handle_Event?.Invoke(Connect_TCP);
+                    new Thread(() => Connect_Handle_Event?.Invoke(Connect_TCP)).Start();
                     NetworkStream stream = client.GetStream();
                     byte[] buffer = new byte[4096];
                     int n;
