@@ -95,7 +95,7 @@ namespace D500point4
         {
             try
             {
-                while (conn)
+                if (conn)
                 {
                     UdpClient user = (UdpClient)ar.AsyncState;
                     IPEndPoint localpath = (IPEndPoint)user.Client.LocalEndPoint;
@@ -103,7 +103,7 @@ namespace D500point4
                     // the remote address.
                     byte[] receiveBytes = user.EndReceive(ar, ref localpath);
                     string receiveIP = localpath.Address.ToString();
-                    if (receiveIP == pcAddress)
+                    if (receiveIP != pcAddress)
                     {
                         if (onReceiveEvent != null)
                         {
