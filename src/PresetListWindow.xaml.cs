@@ -778,9 +778,9 @@ namespace D500point4
                 {
                     byte[] temp = IOBinaryOperation.ReadBinaryFile(path, fileLength);
                     byte[] newPresetList = new byte[309];
-                    for (int i = 0; i < temp.Length; i++) newPresetList[0] = temp[i];
-                    for (int i = 0; i < 16; i++) newPresetList[fileLength + i] = data.presetsName_byte[i];
-                    data.sendCMD_sendSinglePresets((byte) selectedIndex, temp);
+                    for (int i = 0; i < temp.Length; i++) newPresetList[i] = temp[i];
+                    for (int i = 0; i < 16; i++) newPresetList[fileLength + i] = data.presetsName_byte[selectedIndex * 16 + i];
+                    data.sendCMD_sendSinglePresets((byte) selectedIndex, newPresetList);
                     running.Visibility = Visibility.Visible;
                 }
                 if(fileLength == 309) 
