@@ -47,9 +47,11 @@ namespace D500point4
                 addCell(filterBox[band], band, 1);
 
                 freqSpin[band] = newSpinner(band, FFTConstaint.FreqTable.Length - 1, freqSpinner_Changed, 2);
-                gainSpin[band] = newSpinner(band, FFTConstaint.EqGain.Length - 1, gainSpinner_Changed, 3);
                 if (band < PEAK_BANDS)
+                {
+                    gainSpin[band] = newSpinner(band, FFTConstaint.EqGain.Length - 1, gainSpinner_Changed, 3);
                     qSpin[band] = newSpinner(band, StrValueTables.QVFactorTable.Length - 1, qSpinner_Changed, 4);
+                }
 
                 bypassBtn[band] = new CSwitcher { iTag = band, Content = "BYPASS" };
                 bypassBtn[band].Click += bypassBtn_Click;
@@ -91,8 +93,11 @@ namespace D500point4
             filterBox[eqindex].setSelectindex(eq.eq_Filterindex);
             freqSpin[eqindex].Value = eq.eq_freqindex;
             freqSpin[eqindex].valueTxt = FFTConstaint.FreqTable[eq.eq_freqindex] + "Hz";
-            gainSpin[eqindex].Value = eq.eq_gainindex;
-            gainSpin[eqindex].valueTxt = FFTConstaint.EqGain[eq.eq_gainindex] + "dB";
+            if (gainSpin[eqindex] != null)
+            {
+                gainSpin[eqindex].Value = eq.eq_gainindex;
+                gainSpin[eqindex].valueTxt = FFTConstaint.EqGain[eq.eq_gainindex] + "dB";
+            }
             if (qSpin[eqindex] != null)
             {
                 qSpin[eqindex].Value = eq.eq_qfactorindex;
