@@ -110,54 +110,14 @@ namespace D500point4
                     data.PIN[2] != pins_int[2] ||
                     data.PIN[3] != pins_int[3])
                     {
-                        if ((pins_int[0] != 5) || (pins_int[1] != 0) || (pins_int[2] != 0) || (pins_int[3] != 4))
-                        {
-                            oldPinWrong.Visibility = Visibility.Visible;
-                            Pin_0.Focus();
-                            Pin_0.Password = "";
-                            Pin_1.Password = "";
-                            Pin_2.Password = "";
-                            Pin_3.Password = "";
+                        oldPinWrong.Visibility = Visibility.Visible;
+                        Pin_0.Focus();
+                        Pin_0.Password = "";
+                        Pin_1.Password = "";
+                        Pin_2.Password = "";
+                        Pin_3.Password = "";
 
-                            MessageBox.Show("Wrong PIN !");
-                        }
-                        else
-                        {
-                            oldPinBool = true;
-                            oldPinRight.Visibility = Visibility.Visible;
-
-                            if (Pin_4.Password != ""
-                                && Pin_5.Password != ""
-                                && Pin_6.Password != ""
-                                && Pin_7.Password != ""
-                                && Pin_8.Password != ""
-                                && Pin_9.Password != ""
-                                && Pin_10.Password != ""
-                                && Pin_11.Password != "")
-                            {
-                                if (pins[4] == pins[8]
-                                && pins[5] == pins[9]
-                                && pins[6] == pins[10]
-                                && pins[7] == pins[11])
-                                {
-                                    newPinRight1.Visibility = Visibility.Visible;
-                                    newPinRight2.Visibility = Visibility.Visible;
-                                    newPinBool = true;
-                                }
-                                else
-                                {
-                                    newPinWrong1.Visibility = Visibility.Visible;
-                                    newPinWrong2.Visibility = Visibility.Visible;
-                                    Pin_4.Focus();
-
-                                    for (int i = 4; i < 12; i++)
-                                    {
-                                        passwordBoxs[i].Password = "";
-                                    }
-                                    MessageBox.Show("The new PIN entered twice is inconsistent !");
-                                }
-                            }
-                        }                     
+                        MessageBox.Show("Wrong PIN !");
                     }
                     else
                     {
