@@ -410,8 +410,8 @@ namespace D500point4
             presetsName_tbs[index].IsEnabled = false;
             cancel_Btns[index].Visibility = Visibility.Hidden;
             edit_tbs[index].Visibility = Visibility.Visible;
-            data.presetsName_string[selectedIndex] = presetsName_tbs[selectedIndex].Text;
-            data.sendCMD_setPresetsName(selectedIndex);
+            data.presetsName_string[index] = presetsName_tbs[index].Text;
+            data.sendCMD_setPresetsName(index);
             running.Visibility = Visibility.Visible;
         }
 
