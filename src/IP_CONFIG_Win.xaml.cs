@@ -135,6 +135,7 @@ namespace D500point4
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            udp.onReceiveEvent -= OnReceiveDanteEvent;
             udp.closeSocket();
         }
 
@@ -229,7 +230,9 @@ namespace D500point4
                     return EMPTY;
                 }
 
-                parseValue = Convert.ToInt32(value);
+                // Text that is not a whole number of 0 or more, or is too long for one, counts as
+                // out of range.
+                if (!int.TryParse(value, out parseValue) || parseValue < 0) parseValue = int.MaxValue;
 
                 //判断IP 和gate
                 if ((index == 0 || index == 2))
@@ -243,16 +246,16 @@ namespace D500point4
                     }
 
                     // Every IP and gateway octet must be 254 or less, while mask octets pass
-                    // anywhere from 0 to 255.
+                    // anywhere from 0 to 255, but for a first mask octet of 127.
                     if (!(parseValue < 255)) return OUT_254_RANGE;
                 }
-                else if (index == 1 && parseValue > 255)
+                else if (index == 1)
                 {
                     if (i == 4)
                     {
                         if (parseValue == 127) return NOT_IN_127;
                     }
-                    return OUT_255_RANGE;
+                    if (parseValue > 255) return OUT_255_RANGE;
                 }
             }
 
