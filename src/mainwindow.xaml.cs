@@ -589,7 +589,7 @@ namespace D500point4
             {
                 return;
             }
-            if (data.m_ChanelEdit[chindex].m_eqEdit[pkindex].eq_byPass == 1)
+            if (pkindex >= 0 && data.m_ChanelEdit[chindex].m_eqEdit[pkindex].eq_byPass == 1)
                 return;
             Debug.WriteLine("qindex = " + qindex);
             if (userFFT.IsEnabled)
@@ -1799,8 +1799,8 @@ namespace D500point4
             {
                 if (devList.Count < 1)
                     return;
-                devList[currentchindex].isSelected = true;
-                onDeviceModule_Click(devList[currentchindex], null);
+                devList[currentIPIndex].isSelected = true;
+                onDeviceModule_Click(devList[currentIPIndex], null);
                 this.Refresh();
             }
             else
@@ -1809,19 +1809,21 @@ namespace D500point4
                 {
                     m.isSelected = false;
                 }
-                onDeviceModule_Click(devList[currentchindex], null);
+                onDeviceModule_Click(devList[currentIPIndex], null);
             }
         }
 
         private void onDeviceModule_Click(object sender, RoutedEventArgs e)
         {
+            // Dropping a link that is up raises a disconnect event: the serial link just below,
+            // the TCP link in setConnectStatus or on a second click. While this flag is false,
+            // that handler leaves cModule and the labels alone, and then sets the flag back to
+            // true. With no link up no event comes, so the flag stays true.
+            Is_Do_DisConnect = !(ComCilent.comCilent != null && ComCilent.comCilent.isConnected())
+                && !(TCP_Comm_Client.TCPCC != null && TCP_Comm_Client.TCPCC.isConnected());
             // The serial link is closed first, so a new connection starts from a closed port.
             if (ComCilent.comCilent != null && ComCilent.comCilent.isConnected())
                 ComCilent.comCilent.disConnect();
-            // Dropping the serial link just above raises a disconnect event. While this flag is
-            // false, that handler leaves cModule and the labels alone, and then sets the flag back
-            // to true.
-            Is_Do_DisConnect = false;
             CH_Click(CH1, null);
             
             CDeviceModule module = cModule = sender as CDeviceModule;
@@ -1849,8 +1851,9 @@ namespace D500point4
                         data.sendCMD_ack();
                     });
 
-                    // A new 4 second ACK timer is made for each connection, and ACK_Times restarts
-                    // from 0.
+                    // A new 4 second ACK timer is made for each connection, once the last one is
+                    // disposed, and ACK_Times restarts from 0.
+                    timer2.Dispose();
                     timer2 = new Timer(4000);
                     timer2.Elapsed += send_ack;
                     timer2.AutoReset = true;
