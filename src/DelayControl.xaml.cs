@@ -16,11 +16,11 @@ namespace D500point4
         public DelayControl()
         {
             InitializeComponent();
-            // One entry per position, 0 to 2999; entry i is the delay in ms, e.g. position 100 is
+            // One entry per position, 0 to 3000; entry i is the delay in ms, e.g. position 100 is
             // 2.08 ms. Text typed into the spinner box is looked up in this table to get a
             // position.
-            msList = new double[MAX_DELAY_POS];
-            for (int i = 0; i < MAX_DELAY_POS; i++)
+            msList = new double[MAX_DELAY_POS + 1];
+            for (int i = 0; i <= MAX_DELAY_POS; i++)
             {
                 msList[i] = i * DELAY_CONST_MS;
             }
@@ -38,7 +38,7 @@ namespace D500point4
             List<string> strList = new List<string>();
             List<double> doubleList = new List<double>();
             // Runs to MAX_DELAY_POS inclusive, so the drop-down has 3001 entries, index equal to
-            // position, one more than msList.
+            // position, as msList has.
             for (int j = 0; j <= MAX_DELAY_POS; j++)
             {
                 strList.Add(caculateDelayStr(j, 0) + "ms");

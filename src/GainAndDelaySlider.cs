@@ -199,8 +199,8 @@ namespace D500point4
 
             ratio = (double)height / width;
 
-            // Position 5 gives ratio 2.0 and slope 0.5, half a pixel up per pixel right above the
-            // knee.
+            // Position 5 gives ratio 2.0 and slope 0.5, half the rise of the 1:1 diagonal above
+            // the knee.
             slope = (double)1.0 / dynRatioTable[dp_gdRatioPos];
             // Pixels per threshold step: height 100 over max 50 gives 2.
             double ratio_threshold = ((double)height / dp_gdThresholdMax);
@@ -244,12 +244,12 @@ namespace D500point4
             }
             else if ((dp_gdRatioPos > 0) && (dp_gdRatioPos < dp_gdRatioMax) && (dp_gdThresholdPos > 0) && (dp_gdThresholdPos < dp_gdThresholdMax))
             {
-                // Same knee as above, but the slope is applied in raw pixels. Width 200, knee (40,
-                // 80), ratio 2: end y = 80 - 0.5 * 160 = 0.
+                // Same knee as above, and the slope is scaled by height / width as the diagonal is.
+                // Width 200, height 100, knee (40, 80), ratio 2: end y = 80 - 0.5 * 0.5 * 160 = 40.
                 dPoints[1].X = (width - thresholdInDraw * width / height);
                 dPoints[1].Y = thresholdInDraw;
                 dPoints[2].X = width ;
-                dPoints[2].Y = thresholdInDraw - slope * (width - dPoints[1].X);
+                dPoints[2].Y = thresholdInDraw - slope * ratio * (width - dPoints[1].X);
             }
             else if ((dp_gdRatioPos > 0) && (dp_gdRatioPos < dp_gdRatioMax) && (dp_gdThresholdPos ==dp_gdThresholdMax))
             {
@@ -266,7 +266,7 @@ namespace D500point4
                 dPoints[1].X = 0;
                 dPoints[1].Y = height;
                 dPoints[2].X = width;
-                dPoints[2].Y = height - slope * width;
+                dPoints[2].Y = height - slope * ratio * width;
             }
             else if ((dp_gdRatioPos == dp_gdRatioMax) && (dp_gdThresholdPos == dp_gdThresholdMax))
             {

@@ -69,10 +69,10 @@ namespace D500point4
                 }
                 else
                 {
-                    // Leaving also hides the edit glyph and restores the dark base colour (22, 22,
-                    // 21), the same as #161615 in XAML, whatever IsSelected is.
+                    // Leaving also ends editing, which hides the edit glyph, and restores the dark
+                    // base colour (22, 22, 21), the same as #161615 in XAML, whatever IsSelected is.
                     item.presets_unSelect.Visibility = Visibility.Hidden;
-                    item.presets_edit.Visibility = Visibility.Hidden;
+                    item.IsEditting = false;
                     item.Background = new SolidColorBrush(Color.FromRgb(22, 22, 21));
                 }
             }

@@ -42,7 +42,7 @@ namespace D500point4
                         break;
                     }
                 }
-                Text_Value.Text = Str_List[Show_Num];
+                Text_Value.Text = Show_Str();
                 return Num;
             }
             else
@@ -64,7 +64,7 @@ namespace D500point4
                                 Num = i;
                             }
                         }
-                        Text_Value.Text = Str_List[Show_Num];
+                        Text_Value.Text = Show_Str();
                         return Num;
                     }
                 }
@@ -72,12 +72,19 @@ namespace D500point4
                 // Old_Str.
                 if (Old_Str != Str)
                 {
-                    Text_Value.Text = Str_List[Show_Num];
+                    Text_Value.Text = Show_Str();
                     return Show_Num;
                 }
                 else
                     return -1;
             }
+        }
+        /// <summary>
+        /// The entry at Show_Num, or "" while Show_Num is outside the list.
+        /// </summary>
+        private string Show_Str()
+        {
+            return (Show_Num >= 0 && Show_Num <= Str_List.Count - 1) ? Str_List[Show_Num] : "";
         }
         #endregion
         #region DependencyProperty
@@ -95,8 +102,8 @@ namespace D500point4
             Textbox_UD_V1 Textbox_UD = d as Textbox_UD_V1;
             Textbox_UD.Str_List.Clear();
             // Caches a copy, so later edits to the source reach this control only through
-            // CollectionChanged.
-            Textbox_UD.Str_List = (Textbox_UD.GetValue(ItemsSourceProperty) as IEnumerable<string>).ToList();
+            // CollectionChanged. A null source leaves the list empty.
+            Textbox_UD.Str_List = (Textbox_UD.GetValue(ItemsSourceProperty) as IEnumerable<string> ?? new List<string>()).ToList();
             if (Textbox_UD.Str_List.Contains(Textbox_UD.Old_Str))
             {
                 Textbox_UD.Show_Num = Textbox_UD.Str_Num_Enter(Textbox_UD.Old_Str);
@@ -104,7 +111,7 @@ namespace D500point4
             else
             {
                 if (Textbox_UD.Str_List.Count > 0)
-                    Textbox_UD.Text_Value.Text = (Textbox_UD.Show_Num >= 0 && Textbox_UD.Show_Num <= Textbox_UD.Str_List.Count - 1) ? Textbox_UD.Str_List[Textbox_UD.Show_Num] : "";
+                    Textbox_UD.Text_Value.Text = Textbox_UD.Show_Str();
             }
             if (Textbox_UD != null)
                 Textbox_UD.OnItemsSourceChanged((IEnumerable<string>)e.OldValue, (IEnumerable<string>)e.NewValue);
@@ -136,7 +143,7 @@ namespace D500point4
         {
             Str_List.Clear();
             Str_List = (this.GetValue(ItemsSourceProperty) as IEnumerable<string>).ToList();
-            Text_Value.Text = Str_List[Show_Num];
+            Text_Value.Text = Show_Str();
         }
         #endregion
         #region Double_ItemsSource
@@ -154,7 +161,7 @@ namespace D500point4
             Textbox_UD.Double_List.Clear();
             // Index-parallel to ItemsSource: the nearest value's position is used as the Str_List
             // index.
-            Textbox_UD.Double_List = (Textbox_UD.GetValue(Double_ItemsSourceProperty) as IEnumerable<double>).ToList();
+            Textbox_UD.Double_List = (Textbox_UD.GetValue(Double_ItemsSourceProperty) as IEnumerable<double> ?? new List<double>()).ToList();
         }
         #endregion
         #region Send_Num
@@ -297,6 +304,10 @@ namespace D500point4
         private bool UP_OR_DOWN = true;
         private bool Start_Time = false;
         /// <summary>
+        /// Counts presses, so the worker of an earlier press stops once a new press begins.
+        /// </summary>
+        private int Press_Count = 0;
+        /// <summary>
         /// One step happens immediately on press. After 500 ms it repeats every 250 ms (5 × 50 ms)
         /// until the button is released.
         /// </summary>
@@ -313,10 +324,11 @@ namespace D500point4
                 Send_Num_Change(Show_Num - 1);
             }
             Start_Time = true;
+            int press = ++Press_Count;
             Task.Factory.StartNew(() =>
             {
                 System.Threading.Thread.Sleep(500);
-                while (Start_Time)
+                while (Start_Time && press == Press_Count)
                 {
                     // Sleeping in 50 ms slices means a release is noticed within 50 ms instead of
                     // after a full period.
@@ -329,7 +341,7 @@ namespace D500point4
                         }
 
                     }
-                    if (Start_Time)
+                    if (Start_Time && press == Press_Count)
                     {
                         if (UP_OR_DOWN)
                         {
