@@ -1420,8 +1420,7 @@ namespace D500point4
                 byte[] datas = new byte[5];
 
                 // Network routes send 1 and the four dotted address parts. Serial routes send 0,
-                // three zeros and the digit at character 3 of the address: "COM3" gives 3. Only
-                // one digit is read.
+                // three zeros and the number after "COM": "COM12" gives 12.
                 datas[0] = ri.RouterStyle == Device_AccesType.Serial_Port ? (byte)0 : (byte)1;
 
                 if (datas[0] == 1)
@@ -1437,7 +1436,7 @@ namespace D500point4
                     datas[1] = 0;
                     datas[2] = 0;
                     datas[3] = 0;
-					datas [4] = (byte)int.Parse (ri.RouterAddr.ToArray () [3].ToString ());
+					datas [4] = (byte)int.Parse (ri.RouterAddr.Substring (3));
                 }
                 
 				CMDSender.sendCMD_SCAND500 (datas, MainWindow.gCilent () ,devProvision);
@@ -1467,7 +1466,7 @@ namespace D500point4
 					datas[1] = 0;
 					datas[2] = 0;
 					datas[3] = 0;
-					datas [4] = (byte)int.Parse (ri.RouterAddr.ToArray () [3].ToString ());
+					datas [4] = (byte)int.Parse (ri.RouterAddr.Substring (3));
 				}
 
 				CMDSender.sendCMD_SCAND500 (datas, nc,devProvision);

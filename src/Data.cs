@@ -1085,8 +1085,7 @@ namespace D500point4
                     data[1] = 0;
                     data[2] = 0;
                     data[3] = 0;
-                    var routerAddr = ri.RouterAddr.ToArray();
-                    data[4] = (byte) int.Parse(routerAddr[3].ToString());
+                    data[4] = (byte) int.Parse(ri.RouterAddr.Substring(3));
                 } 
                 CMDSender.sendCMD_SCAND500(data, (Cilent) nc, devProvision);
                 isReady = false;
@@ -1112,8 +1111,7 @@ namespace D500point4
                     data[1] = 0;
                     data[2] = 0;
                     data[3] = 0;
-                    var routerAddr = ri.RouterAddr.ToArray();
-                    data[4] = (byte)int.Parse(routerAddr[3].ToString());
+                    data[4] = (byte)int.Parse(ri.RouterAddr.Substring(3));
                 }
                 CMDSender.sendCMD_SCAND500(data, nc, devProvision);
                 isReady = false;

@@ -25,16 +25,20 @@ namespace D500point4
         {
           byte[] buffer = new byte[2048];
 
-          GetPrivateProfileSection(category, buffer, 2048, iniFile);
+          // A section that does not fit returns the size less 2: read it again into a larger
+          // buffer.
+          while (GetPrivateProfileSection(category, buffer, buffer.Length, iniFile) == buffer.Length - 2)
+              buffer = new byte[buffer.Length * 2];
 
           string[] tmp =  System.Text.Encoding.GetEncoding(0).GetString(buffer).Trim('\0').Split('\0');
             Dictionary<string, string> dic = new Dictionary<string, string>();
           foreach(String entry in tmp)
           {
-              string[] tmp1 = entry.Split('=');
+              string[] tmp1 = entry.Split('=', 2);
               if (tmp1.Length < 2)
                   continue;
-             dic.Add(tmp1[0], tmp1[1]);
+             // A repeated key keeps its first value, as GetPrivateProfileString reads it.
+             dic.TryAdd(tmp1[0], tmp1[1]);
           }
 
           return dic;

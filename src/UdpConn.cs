@@ -125,9 +125,11 @@ namespace D500point4
         {
             try
             {
-                client = (UdpClient)ar.AsyncState;
-                IPEndPoint localpath = (IPEndPoint)client.Client.LocalEndPoint;
-                byte[] receiveBytes = client.EndReceive(ar, ref localpath);
+                // A local, so a receive that ends after closeSocket does not put the closed client
+                // back into the field.
+                UdpClient user = (UdpClient)ar.AsyncState;
+                IPEndPoint localpath = (IPEndPoint)user.Client.LocalEndPoint;
+                byte[] receiveBytes = user.EndReceive(ar, ref localpath);
                 String receiveIP = localpath.Address.ToString();
 
                 // Drops packets from this PC's own address, such as the loopback of its own
@@ -140,7 +142,7 @@ namespace D500point4
                     }
                 }
                 // Re-arms the receive; an exception ends the chain, and no further replies arrive.
-                client.BeginReceive(new AsyncCallback(ReceiveCallback), client);
+                user.BeginReceive(new AsyncCallback(ReceiveCallback), user);
             }
             catch (Exception e)
             {
@@ -162,8 +164,11 @@ namespace D500point4
                     for (int i = 0; i < count; i++)
                     {
                         System.Threading.Thread.Sleep(80);
-                        printAryByte("發送的命令===", dymCMD);
-                        client.Send(dymCMD, dymCMD.Length, groupEP);
+                        // Read once, so a Notify call in between cannot pair another array with
+                        // this length.
+                        byte[] cmd = dymCMD;
+                        printAryByte("發送的命令===", cmd);
+                        client.Send(cmd, cmd.Length, groupEP);
                     }
                 }
             }
