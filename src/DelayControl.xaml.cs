@@ -134,7 +134,6 @@ namespace D500point4
         const byte defalutBypas = 0;
         const int MAX_DELAY_POS = 3000;
         const int DELAY_POS_FACTOR = 60;
-        int i = 0;
         double[] msList = null;//迎合链接框，用下标
         private Data data;
         private double temperature = 0;

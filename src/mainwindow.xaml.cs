@@ -1391,11 +1391,7 @@ namespace D500point4
         private void convertNetScanData(byte[] Package)
         {
             int destid = (Package[5] * 100 + (int)Package[6]);
-            int sourceid = (Package[7] * 100 + (int)Package[8]);
             int cmdID = (Package[9] * 100 + (int)Package[10]);
-            int pkLen = (Package[3] * 100 + (int)Package[4]);
-
-            int dataLocation = 11;
 
             switch (cmdID)
             {
@@ -2215,7 +2211,6 @@ namespace D500point4
             // IDs are two bytes combined as high * 100 + low, e.g. 0x00, 0x0F gives command 15
             // (recall) and 0x00, 0x63 gives 99.
             int destid = (Package[5] * 100 + (int)Package[6]);
-            int sourceid = (Package[7] * 100 + (int)Package[8]);
             int cmdID = (Package[9] * 100 + (int)Package[10]);
             int pkLen = (Package[3] * 100 + (int)Package[4]);
 
@@ -2807,9 +2802,8 @@ namespace D500point4
             return doubles;
         }
 
-        private void TTTT(object sender, RoutedEventArgs e)
+        private void disableWindowBriefly_Click(object sender, RoutedEventArgs e)
         {
-            bool isEnabled = text_noiseGate.IsEnabled ;
             this.IsEnabled = false;
             Task.Factory.StartNew(() => 
             {
@@ -2871,12 +2865,12 @@ namespace D500point4
         }
         private void Gain_Value_Change(object sender, RoutedEventArgs e)
         {
-            Textbox_UD_V1 HOU = sender as Textbox_UD_V1;
+            Textbox_UD_V1 gainBox = sender as Textbox_UD_V1;
             // Same isReady rule as the gain path in mySliderMouseMove.
             if (data.isReady)
             {
-                data.m_ChanelEdit[currentchindex].chGain = (byte)HOU.Send_Num;
-                dynEdGain.Value = HOU.Send_Num;
+                data.m_ChanelEdit[currentchindex].chGain = (byte)gainBox.Send_Num;
+                dynEdGain.Value = gainBox.Send_Num;
                 if (gCilent().isConnected())
                 {
                     data.sendCMD_gain(currentchindex);
