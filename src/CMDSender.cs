@@ -22,10 +22,10 @@ namespace D500point4
              {
                   // 23-byte frame: the serial goes at 16..20, the checksum at 21, and byte 22 is
                   // included in the XOR.
-                  int iDataLength = 0x17;
+                  int iDataLength = Final.LEN_INPUTSELECT;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x01);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_INPUTSELECT);
                   // devp is used here before any null check, so a null devp throws
                   // NullReferenceException even when the client is null.
                   loc_Lcmd.ID_Machine = devp.pMachineID;
@@ -78,10 +78,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_GAIN(byte[] mData, CommLibrary.Cilent cilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x15;
+                  int iDataLength = Final.LEN_GAIN;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x02);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_GAIN);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -125,10 +125,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_MUTE(byte[] mData, CommLibrary.Cilent cilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x15;
+                  int iDataLength = Final.LEN_MUTE;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x03);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_MUTE);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -162,10 +162,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_DELAY(byte[] mData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x16;
+                  int iDataLength = Final.LEN_DELAY;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x04);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_DELAY);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -198,10 +198,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_INVERT(byte[] mData, CommLibrary.Cilent cilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x15;
+                  int iDataLength = Final.LEN_INVERT;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x05);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_INVERT);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -235,10 +235,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_EQ(byte[] meqData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x1A;
+                  int iDataLength = Final.LEN_EQ;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x06);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_EQ);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -272,10 +272,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_EQ_BYPASS(byte[] meqData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x15;
+                  int iDataLength = Final.LEN_EQ_ALLBYPASS;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x07);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_EQ_ALLBYPASS);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -309,10 +309,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_HLP(byte[] meqData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x19;
+                  int iDataLength = Final.LEN_HLP;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x08);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_HLP);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -346,10 +346,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_LIMITER(byte[] meqData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x19;
+                  int iDataLength = Final.LEN_LIMITER;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x09);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_LIMITER);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -383,10 +383,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_EQ_FLAT(byte[] meqData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x14;
+                  int iDataLength = Final.LEN_EQFLAT;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x0A);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_EQ_FLAT);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -420,10 +420,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_METER(byte[] m_data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x17;
+                  int iDataLength = Final.LEN_METER;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x0B);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_METER);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -459,10 +459,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_ChangeWorkMode(byte[] m_data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x17;
+                  int iDataLength = Final.LEN_WORKMODE;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x0C);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_WORKMODE);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -498,10 +498,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_TEMPERATURE(byte[] mData, CommLibrary.Cilent cilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x17;
+                  int iDataLength = Final.LEN_TEMPERATURE;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x0D);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_TEMPERATURE);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -536,10 +536,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_ACK(CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x17;
+                  int iDataLength = Final.LEN_ACK;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x0E);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_ACK);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -574,10 +574,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_LOAD(byte[] meqData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x133;
+                  int iDataLength = Final.LEN_LOAD;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x10);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_LOAD);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -612,10 +612,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_GETDEVICENAME(CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x13;
+                  int iDataLength = Final.LEN_GET_DEVICENAME;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x12);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_GET_DEVICENAME);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -649,10 +649,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_SET_DEVICENAME(byte[] meqData, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x22;
+                  int iDataLength = Final.LEN_SET_DEVICENAME;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x11);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_SET_DEVICENAME);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -687,10 +687,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_RECALL(CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x13;
+                  int iDataLength = Final.LEN_RECALL;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x0F);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_RECALL);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -725,10 +725,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_NOISEGATE(byte[] m_data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x16;
+                  int iDataLength = Final.LEN_NOISE_GATE;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x1C);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_NOISE_GATE);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -760,9 +760,9 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_LOCK(byte[] m_data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x14;
+                  int iDataLength = Final.LEN_LOCK;
 
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x13);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_LOCK);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -795,10 +795,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_CHANGEPIN(byte[] m_data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x17;
+                  int iDataLength = Final.LEN_CHANGEPIN;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x14);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_CHANGEPIN);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -832,10 +832,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_GETPRESETSNAMELIST(CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x13;
+                  int iDataLength = Final.LEN_GETPRESETSNAMELIST;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x15);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_GETPRESETSNAMELIST);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -869,10 +869,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_SETPRESETSNAME(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x24;
+                  int iDataLength = Final.LEN_SETPRESETSNAME;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x16);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_SETPRESETSNAME);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -906,10 +906,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_SENDSINGLEPRESETS(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x146;
+                  int iDataLength = Final.LEN_SENDSINGLEPRESETS;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x18);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_SENDSINGLEPRESETS);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -942,10 +942,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_GETSINGLEPRESETS(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x14;
+                  int iDataLength = Final.LEN_GETSINGLEPRESETS;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x17);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_GETSINGLEPRESETS);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -979,10 +979,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_GETALLPRESETS(CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x13;
+                  int iDataLength = Final.LEN_GETALLPRESETS;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x19);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_GETALLPRESETS);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -1016,10 +1016,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_SENDALLPRESETS(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x156;
+                  int iDataLength = Final.LEN_SENDALLPRESETS;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x1A);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_SENDALLPRESETS);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -1052,10 +1052,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_DELETESINGLEPRESET(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x14;
+                  int iDataLength = Final.LEN_DELETESINGEPRESETS;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x1B);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_DELETESINGEPRESETS);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -1090,10 +1090,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_LOADPRESETS(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x14;
+                  int iDataLength = Final.LEN_LOADPRESETS;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x1D);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_LOADPRESETS);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -1125,10 +1125,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_LOADDEFAULTPRESETS(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x18;
+                  int iDataLength = Final.LEN_LOADDEFAULTPRESET;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x1E);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_LOADDEFAULTPRESET);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -1163,10 +1163,10 @@ namespace D500point4
              /// </summary>
              public static void sendCMD_SCAND500(byte[] data, Library_For_All.Communication_Class.TCP_Comm_Client mcilent, CommLibrary.DeviceProvision devp)
              {
-                  int iDataLength = 0x18;
+                  int iDataLength = Final.LEN_SCAND500;
 
                   // cmd class
-                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x63);
+                  Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_SCAND500);
                   loc_Lcmd.ID_Machine = devp.pMachineID;
                   loc_Lcmd.Device_ID = devp.pDeviceID;
                   byte[] sendbuffer = new byte[iDataLength];
@@ -1203,10 +1203,10 @@ namespace D500point4
                /// </summary>
                public static void sendCMD_SCAND500(byte[] data, CommLibrary.Cilent mcilent, CommLibrary.DeviceProvision devp)
                {
-                   int iDataLength = 0x18;
+                   int iDataLength = Final.LEN_SCAND500;
 
                    // cmd class
-                   Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, 0x63);
+                   Lib.Controls.LCommand loc_Lcmd = new Lib.Controls.LCommand(iDataLength, Final.TYPE_SCAND500);
                    loc_Lcmd.ID_Machine = devp.pMachineID;
                    loc_Lcmd.Device_ID = devp.pDeviceID;
                    byte[] sendbuffer = new byte[iDataLength];
@@ -1309,7 +1309,7 @@ namespace D500point4
         /// </summary>
         public static void sendMSG_note_ChangeDevName(int hcmd, int lcmd)
         {
-            sendMsgWithoutData(Final.CGNewDevNameGUIClass, 1282, hcmd, lcmd);
+            sendMsgWithoutData(Final.CGNewDevNameGUIClass, Final.ChangeDevName_MSG_Transfer, hcmd, lcmd);
         }
     
      }

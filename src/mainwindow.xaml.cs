@@ -28,8 +28,7 @@ namespace D500point4
     {
         #region Model APPID
         /// <summary>
-        /// Model IDs. D500_2_APPID also marks USB serial devices and D300_4_APPID network devices;
-        /// D1000_4_APPID is also the command ID of a scan reply.
+        /// Model IDs. D500_2_APPID also marks USB serial devices and D300_4_APPID network devices.
         /// </summary>
         public const int D500_4_APPID = 23;
         public const int D1000_4_APPID = 99;
@@ -1395,7 +1394,7 @@ namespace D500point4
 
             switch (cmdID)
             {
-                case D1000_4_APPID:
+                case Final.TYPE_SCAND500:
                     IPProces.printAryByte("Receive Scan D-500.4 :--", Package.ToArray());
                     string ip = null;
                     // Byte 11 selects the address form. 0 means a serial port named from byte 15,
@@ -2221,7 +2220,7 @@ namespace D500point4
             // refreshes the controls.
             switch (cmdID)
             {
-                case D1000_4_APPID:
+                case Final.TYPE_SCAND500:
                     IPProces.printAryByte("Receive Scan D-500.4 :--", Package.ToArray());
                     string ip = null;
                     if (Package[11] == 0)
@@ -2262,22 +2261,22 @@ namespace D500point4
                     }
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 1:
+                case Final.TYPE_INPUTSELECT:
                     IPProces.printAryByte("Receive InputSelect :--", Package.ToArray());
                     data.iRead_input_select(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 2:
+                case Final.TYPE_GAIN:
                     IPProces.printAryByte("Receive Gain :--", Package.ToArray());
                     data.iRead_gain(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 3:
+                case Final.TYPE_MUTE:
                     IPProces.printAryByte("Receive Mute :--", Package.ToArray());
                     data.iRead_mute(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 4:
+                case Final.TYPE_DELAY:
                     IPProces.printAryByte("Receive Delay :--", Package.ToArray());
                     data.iRead_delay(Package,dataLocation);
                     // This update runs later on the UI thread, so it takes a ToArray copy; the
@@ -2290,51 +2289,51 @@ namespace D500point4
                     }), Package.ToArray());
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 5:
+                case Final.TYPE_INVERT:
                     IPProces.printAryByte("Receive Invert :--", Package.ToArray());
                     data.iRead_invert(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 6:
+                case Final.TYPE_EQ:
                     IPProces.printAryByte("Receive EQ :--", Package.ToArray());
                     data.iRead_eq(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 7:
+                case Final.TYPE_EQ_ALLBYPASS:
                     IPProces.printAryByte("Receive EQ_AllByPass :--", Package.ToArray());
                     data.iRead_eqBypass(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 8:
+                case Final.TYPE_HLP:
                     IPProces.printAryByte("Receive HLP :--", Package.ToArray());
                     data.iRead_hlp(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 9:
+                case Final.TYPE_LIMITER:
                     IPProces.printAryByte("Receive Limiter :--", Package.ToArray());
                     data.iRead_limiter(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 10:
+                case Final.TYPE_EQ_FLAT:
                     IPProces.printAryByte("Receive EQ_Flat :--", Package.ToArray());
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 11:
+                case Final.TYPE_METER:
                     IPProces.printAryByte("Receive Meter :--", Package.ToArray());
                     data.iRead_meter(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 12:
+                case Final.TYPE_WORKMODE:
                     IPProces.printAryByte("Receive WorkMode :--", Package.ToArray());
                     data.iRead_workmode(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 13:
+                case Final.TYPE_TEMPERATURE:
                     IPProces.printAryByte("Receive Temperature :--", Package.ToArray());
                     data.iRead_temperature(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 14:
+                case Final.TYPE_ACK:
                     IPProces.printAryByte("Receive ACK :--", Package.ToArray());
                     // For an ACK reply, the link state is checked on a separate thread; a closed
                     // link clears ConnectionIsNormal.
@@ -2351,60 +2350,60 @@ namespace D500point4
                     })).Start();
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 15:
+                case Final.TYPE_RECALL:
                     IPProces.printAryByte("Receive Recall :--", Package.ToArray());
                     data.iRead_recall(Package.ToArray(), false);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 16:
+                case Final.TYPE_LOAD:
                     IPProces.printAryByte("Receive Load :--", Package.ToArray());
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 17:
+                case Final.TYPE_SET_DEVICENAME:
                     IPProces.printAryByte("Receive SetDeviceName :--", Package.ToArray());
                     data.iRead_DeviceName(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 18:
+                case Final.TYPE_GET_DEVICENAME:
                     IPProces.printAryByte("Receive GetDeviceName :--", new byte[] { (byte)pkLen });
                     IPProces.printAryByte("Receive GetDeviceName :--", Package.ToArray());
                     data.iRead_getDVName(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 19:
+                case Final.TYPE_LOCK:
                     IPProces.printAryByte("Receive Lock :--", Package.ToArray());
                     data.iRead_lock(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 20:
+                case Final.TYPE_CHANGEPIN:
                     IPProces.printAryByte("Receive ChangePin :--", Package.ToArray());
                     data.iRead_changePIN(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 21:
+                case Final.TYPE_GETPRESETSNAMELIST:
                     data.iRead_getPresetsNameList(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     IPProces.printAryByte("Receive GetPresetsNameList :--", Package.ToArray());
                     break;
-                case 22:
+                case Final.TYPE_SETPRESETSNAME:
                     IPProces.printAryByte("Receive SetPresetsName (SaveSinglePresets) :--", Package.ToArray());
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 23:
+                case Final.TYPE_GETSINGLEPRESETS:
                     IPProces.printAryByte("Receive GetSinglePresets :--", Package.ToArray());
                     data.iRead_getSinglePresets(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 24:
+                case Final.TYPE_SENDSINGLEPRESETS:
                     IPProces.printAryByte("Receive SendSinglePresets :--", Package.ToArray());
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 25:
+                case Final.TYPE_GETALLPRESETS:
                     IPProces.printAryByte("Receive GetAllPresets :--", Package.ToArray());
                     data.iRead_getAllPresets(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 26:
+                case Final.TYPE_SENDALLPRESETS:
                     IPProces.printAryByte("Receive SendAllPresets :--", Package.ToArray());
                     // The device confirms each preset part by its index at byte 11. The next entry
                     // of sendPresetList is sent until index 15, so 16 parts (0 to 15) go out in
@@ -2425,21 +2424,21 @@ namespace D500point4
                     }
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 27:
+                case Final.TYPE_DELETESINGEPRESETS:
                     data.iRead_getPresetsNameList(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     IPProces.printAryByte("Receive DeleteSinglePresets :--", Package.ToArray());
                     break;
-                case 28:
+                case Final.TYPE_NOISE_GATE:
                     IPProces.printAryByte("Receive NoiseGate :--", Package.ToArray());
                     data.iRead_noiseGate(Package,dataLocation);
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 29:
+                case Final.TYPE_LOADPRESETS:
                     IPProces.printAryByte("Receive LoadPresets :--", Package.ToArray());
                     sendMSG_NOTE(cmdID, 0);
                     break;
-                case 30:
+                case Final.TYPE_LOADDEFAULTPRESET:
                     IPProces.printAryByte("Receive Load Default Presets :--", Package.ToArray());
                     sendMSG_NOTE(cmdID, 0);
                     break;
@@ -2450,9 +2449,10 @@ namespace D500point4
 
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
-            // 0x501 is the message that sendMSG_NOTE posts. preWph carries the command ID from
-            // convertData, so each case here matches the case with the same number there.
-            if (e.Message == 0x501)//background send the note.
+            // D500point4_MSG_Transfer is the message that sendMSG_NOTE posts. preWph carries the
+            // command ID from convertData, so each case here matches the case with the same number
+            // there.
+            if (e.Message == Final.D500point4_MSG_Transfer)//background send the note.
             {
                 COPYDATASTRUCT revVal = new COPYDATASTRUCT();
                 Type vType = revVal.GetType();
@@ -2462,60 +2462,60 @@ namespace D500point4
                 // updates leave it as it is.
                 switch (revVal.preWph)
                 {
-                    case 1:
+                    case Final.TYPE_INPUTSELECT:
                         updateInputSelect_withIndex(OutputSelect.SelectedIndex);
                         isSaved = false;
                         break;
-                    case 2:
+                    case Final.TYPE_GAIN:
                         updateGain_fromData(cindex);
                         isSaved = false;
                         break;
-                    case 3:
+                    case Final.TYPE_MUTE:
                         updateMute_fromData(cindex);
                         isSaved = false;
                         break;
-                    case 4:
+                    case Final.TYPE_DELAY:
                         isSaved = false;
                         break;
-                    case 5:
+                    case Final.TYPE_INVERT:
                         updateInvertFromData(cindex);
                         isSaved = false;
                         break;
-                    case 6://EQ
+                    case Final.TYPE_EQ://EQ
                         updateEQ_fromData(cindex, data.eq_index);
                         isSaved = false;
                         break;
-                    case 7:
+                    case Final.TYPE_EQ_ALLBYPASS:
                         updateEQ_byIndex(cindex);
                         isSaved = false;
                         break;
-                    case 8:
+                    case Final.TYPE_HLP:
                         updateEQ_fromData(cindex, data.eq_index);
                         isSaved = false;
                         break;
-                    case 9:
+                    case Final.TYPE_LIMITER:
                         updateCompressor_fromData(cindex);
                         isSaved = false;
                         break;
-                    case 10://EQFlat
+                    case Final.TYPE_EQ_FLAT://EQFlat
                         updateEQ_byIndex(cindex);
                         isSaved = false;
                         break;
-                    case 11:
+                    case Final.TYPE_METER:
                         updateMeter_fromData();
                         break;
-                    case 12:
+                    case Final.TYPE_WORKMODE:
                         updateWorkMode_fromData();
                         isSaved = false;
                         break;
-                    case 13:
+                    case Final.TYPE_TEMPERATURE:
                         updateTemperature_fromData();
                         updateDelay_fromData(cindex);
                         isSaved = false;
                         break;
-                    case 14://ACK
+                    case Final.TYPE_ACK://ACK
                         break;
-                    case 15:
+                    case Final.TYPE_RECALL:
                         this.Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 this.refreshAllpages();
@@ -2525,40 +2525,40 @@ namespace D500point4
                                 }
                             }));
                         break;
-                    case 16:
+                    case Final.TYPE_LOAD:
                         refreshAllpages();
                         if(copy!=null&&copy.running.Visibility == Visibility.Visible)
                             copy.running.Visibility = Visibility.Collapsed;
                         break;
-                    case 17://device name changed.
+                    case Final.TYPE_SET_DEVICENAME://device name changed.
                         updateDeviceName();
                         break;
-                    case 18://getdevicename back.
+                    case Final.TYPE_GET_DEVICENAME://getdevicename back.
                         updateDeviceName();
                         break;
-                    case 19://lock/unlock.
+                    case Final.TYPE_LOCK://lock/unlock.
                         updateLOCK_fromData();
                         break;
-                    case 20://change pin.
+                    case Final.TYPE_CHANGEPIN://change pin.
                         isSaved = false;
                         break;
-                    case 21://getpresetsnamelist.
+                    case Final.TYPE_GETPRESETSNAMELIST://getpresetsnamelist.
                         updatePresetsName();
                         break;
-                    case 22://save as singlepreset.
+                    case Final.TYPE_SETPRESETSNAME://save as singlepreset.
                         presetListWin.running.Visibility = Visibility.Collapsed;
                         break;
-                    case 23://getsingledata.
+                    case Final.TYPE_GETSINGLEPRESETS://getsingledata.
                         // dtInvoke puts the save call back on the UI thread.
                         new Thread(() =>
                         {
                             dtInvoke(presetListWin.saveAsSinglePresetsFile);
                         }).Start();
                         break;
-                    case 24://sendsingledata.
+                    case Final.TYPE_SENDSINGLEPRESETS://sendsingledata.
                         data.sendCMD_getPresetsNameList();
                         break;
-                    case 25://get all presets.
+                    case Final.TYPE_GETALLPRESETS://get all presets.
                         // The all-presets file is written only once Data reports that the last
                         // part was read.
                         if (data.isReadEnd)
@@ -2569,7 +2569,7 @@ namespace D500point4
                             }).Start();
                         }
                         break;
-                    case 26://send all presets.
+                    case Final.TYPE_SENDALLPRESETS://send all presets.
                         // sendOver is set in convertData after part 15; only then is the preset
                         // name list requested again.
                         if (sendOver)
@@ -2579,13 +2579,13 @@ namespace D500point4
                                 data.sendCMD_getPresetsNameList();
                         }
                         break;
-                    case 29:
+                    case Final.TYPE_LOADPRESETS:
                         Timer timer1 = new Timer(1000);
                         timer1.Elapsed += send_recall;
                         timer1.AutoReset = false;
                         timer1.Enabled = true;
                         break;
-                    case 30:
+                    case Final.TYPE_LOADDEFAULTPRESET:
                         // This local hides the field timer2, so the ACK timer keeps running. Both
                         // this case and 29 only schedule one recall, one second after the device
                         // reports a preset load.
@@ -2594,13 +2594,13 @@ namespace D500point4
                         timer2.AutoReset = false;
                         timer2.Enabled = true;
                         break;
-                    case 27:
+                    case Final.TYPE_DELETESINGEPRESETS:
                         updatePresetsName();
                         break;
-                    case 28:
+                    case Final.TYPE_NOISE_GATE:
                         updateNoiseGate_fromData(cindex);
                         break;
-                    case 99:
+                    case Final.TYPE_SCAND500:
                         break;
                     default: break;
                 }
@@ -2609,12 +2609,12 @@ namespace D500point4
 
         public void sendMSG_NOTE(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData(Final.D500point4GUIClass, 0x0501, hcmd, lcmd);
+            CMDSender.sendMsgWithoutData(Final.D500point4GUIClass, Final.D500point4_MSG_Transfer, hcmd, lcmd);
         }
 
         public void sendMSG_NOTE(int hcmd, byte[] data)
         {
-            CMDSender.sendMsgWithData(Final.D500point4GUIClass, 0x0501, data, hcmd, 0);
+            CMDSender.sendMsgWithData(Final.D500point4GUIClass, Final.D500point4_MSG_Transfer, data, hcmd, 0);
         }
         public void dtInvoke(updateDo fdo)
         {
