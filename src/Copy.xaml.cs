@@ -52,14 +52,14 @@ namespace D500point4
                     break;
             }
 
-            if (APPID == 99 || APPID == 100 || APPID == 23)
+            if (APPID == MainWindow.D1000_4_APPID || APPID == MainWindow.D300_4_APPID || APPID == MainWindow.D500_4_APPID)
             {
                 fCH2.Visibility = Visibility.Visible;
                 fCH3.Visibility = Visibility.Visible;
                 tCH2.Visibility = Visibility.Visible;
                 tCH3.Visibility = Visibility.Visible;
             }
-            else if(APPID == 101 || APPID == 102)
+            else if(APPID == MainWindow.D300_2_APPID || APPID == MainWindow.D500_2_APPID)
             {
                 fCH2.Visibility = Visibility.Hidden;
                 fCH3.Visibility = Visibility.Hidden;
@@ -68,12 +68,12 @@ namespace D500point4
             }
         }
 
-        public void setEnable(Lib.Controls.CSwitcher[] cs,bool bol)
+        public void setEnable(Lib.Controls.CSwitcher[] cs,bool enable)
         {
             foreach (var cs1 in cs)
             {
                 if (fCHs[cs1.iTag].IsEnabled)
-                    cs1.IsEnabled = bol;
+                    cs1.IsEnabled = enable;
             }
         }
 
@@ -87,7 +87,7 @@ namespace D500point4
             tCH.IsEnabled = false;
         }
 
-        private void selectCH(Lib.Controls.CSwitcher cs,bool bol)
+        private void selectCH(Lib.Controls.CSwitcher cs,bool select)
         {
             foreach (var fCH in fCHs)
             {
@@ -98,9 +98,9 @@ namespace D500point4
                 }
             }
 
-            if (bol)
+            if (select)
             {
-                cs.IsSelected = bol;
+                cs.IsSelected = select;
             }
         }
 
