@@ -12,7 +12,7 @@ namespace D500point4
         /// Set only by the buttons, so Closing can tell a button press from the window being closed
         /// another way.
         /// </summary>
-        bool tag = false;
+        bool closedByButton = false;
         
 
         // result: Yes = 0 , No = 1 , Cancel = 2
@@ -71,14 +71,14 @@ namespace D500point4
         {
             // Set before Close, because Close raises Closing, which would otherwise overwrite
             // result with Cancel.
-            tag = true;
+            closedByButton = true;
             result = AlertWindowResult.No;
             this.Close();
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (!tag)
+            if (!closedByButton)
             {
                 result = AlertWindowResult.Cancel;
             }
@@ -87,7 +87,7 @@ namespace D500point4
 
         private void yes_Click(object sender, RoutedEventArgs e)
         {
-            tag = true;
+            closedByButton = true;
             result = AlertWindowResult.Yes;
             this.Close();
         }

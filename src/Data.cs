@@ -64,7 +64,7 @@ namespace D500point4
         public byte temperature = 20;
         public byte workMode = 0;
         private bool isLinkReady = false;
-        private bool tag = false;
+        private bool wasLinkMode = false;
         private Data()
         {
             scanIDtimer.Tick += scanIDtimer_Tick;
@@ -618,7 +618,7 @@ namespace D500point4
             workMode = data[location++];
             if (workMode == 4)
             {
-                tag = true;
+                wasLinkMode = true;
                 LinkTimer.Enabled = true;
                 for (int i = 1; i < 4; i++)
                 {
@@ -650,9 +650,9 @@ namespace D500point4
                     noiseGateValueIndex[i] = noiseGateValueIndex[0];
                     NoiseGate_bypass[i] = NoiseGate_bypass[0];
                 }
-            }else if (tag)
+            }else if (wasLinkMode)
             {
-                tag = false;
+                wasLinkMode = false;
 
                 for (int j = 0; j < 8; j++)
                 {

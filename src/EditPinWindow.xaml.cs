@@ -40,12 +40,12 @@ namespace D500point4
 
         private void Ok_Click(object sender, RoutedEventArgs e)
         {
-            byte[] ss = new byte[4];
+            byte[] newPin = new byte[4];
             for (int i = 0; i < 4; i++)
             {
-                ss[i] = byte.Parse(pins[i + 4]);
+                newPin[i] = byte.Parse(pins[i + 4]);
             }
-            mainWindow.changePIN(ss);
+            mainWindow.changePIN(newPin);
             this.Close();
         }
 
@@ -69,30 +69,30 @@ namespace D500point4
             string[] pbNames = pb.Name.Split('_');
             int index = int.Parse(pbNames[1]);
 
-            int num = 0;
+            int digit = 0;
             string key = e.Key.ToString();
-            bool bol2 = false;
+            bool isDigit = false;
             for (int i = 0; i < 10; i++)
             {
-                string str1 = "D" + i;
-                string str2 = "NumPad" + i;
+                string digitKey = "D" + i;
+                string numPadKey = "NumPad" + i;
 
-                if (key == str1 || key == str2)
+                if (key == digitKey || key == numPadKey)
                 {
-                    num = i;
+                    digit = i;
                     pins_int[index] = i;
-                    bol2 = true;
+                    isDigit = true;
                 }
             }
 
-            if (!bol2)
+            if (!isDigit)
             {
                 pb.Password = "";
             }
             else
             {
-                Debug.WriteLine(e.Key.ToString() + bol2);
-                pins[index] = num + "";
+                Debug.WriteLine(e.Key.ToString() + isDigit);
+                pins[index] = digit + "";
 
                 if (index < 11 && pb.Password != "")
                 {

@@ -83,7 +83,7 @@ namespace D500point4
             if (result == true)
             {
                 string path = saveAllPresetsFD.FileName;
-                bool Success = IOBinaryOperation.WriteBinaryToFile(path, data.receiveAllPresets);
+                IOBinaryOperation.WriteBinaryToFile(path, data.receiveAllPresets);
             }
             // Reset whether or not the dialog was confirmed.
             data.isReadEnd = false;
@@ -100,7 +100,7 @@ namespace D500point4
             if (result == true)
             {
                 string path = exportFD.FileName;
-                bool Success = IOBinaryOperation.WriteBinaryToFile(path, data.receiveSinglePresets);
+                IOBinaryOperation.WriteBinaryToFile(path, data.receiveSinglePresets);
             }
             // Closes the progress bar that exportBtn_Click showed while requesting the preset.
             running.Visibility = Visibility.Collapsed;

@@ -302,7 +302,7 @@ namespace D500point4
         /// Direction read by the auto-repeat loop on its worker thread.
         /// </summary>
         private bool UP_OR_DOWN = true;
-        private bool Start_Time = false;
+        private bool Is_Pressed = false;
         /// <summary>
         /// Counts presses, so the worker of an earlier press stops once a new press begins.
         /// </summary>
@@ -323,25 +323,25 @@ namespace D500point4
                 UP_OR_DOWN = false;
                 Send_Num_Change(Show_Num - 1);
             }
-            Start_Time = true;
+            Is_Pressed = true;
             int press = ++Press_Count;
             Task.Factory.StartNew(() =>
             {
                 System.Threading.Thread.Sleep(500);
-                while (Start_Time && press == Press_Count)
+                while (Is_Pressed && press == Press_Count)
                 {
                     // Sleeping in 50 ms slices means a release is noticed within 50 ms instead of
                     // after a full period.
                     for (int i = 0; i < 5; i++)
                     {
                         System.Threading.Thread.Sleep(50);
-                        if (!Start_Time)
+                        if (!Is_Pressed)
                         {
                             break;
                         }
 
                     }
-                    if (Start_Time && press == Press_Count)
+                    if (Is_Pressed && press == Press_Count)
                     {
                         if (UP_OR_DOWN)
                         {
@@ -367,7 +367,7 @@ namespace D500point4
         private void Value_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // Lets the repeat loop on the worker thread exit within one 50 ms slice.
-            Start_Time = false;
+            Is_Pressed = false;
         }
         #endregion
     }

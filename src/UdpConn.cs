@@ -56,7 +56,7 @@ namespace D500point4
 
             try
             {
-                groupEP = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 8000);
+                groupEP = new IPEndPoint(IPAddress.Parse(broadcastIP), broadcastPort);
                 IPEndPoint localPoint = new IPEndPoint(IPAddress.Parse(pcAddress), 8000);
                 client = new UdpClient(localPoint);
                 // Only the first receive goes through ReceiveSynDante; every later one uses
@@ -74,8 +74,8 @@ namespace D500point4
         private bool conn = false;
 
         public string pcAddress = "";
-        public static string mulcaticastIP = "255.255.255.255";
-        public static int mulcaticasPort = 8000;
+        public static string broadcastIP = "255.255.255.255";
+        public static int broadcastPort = 8000;
         #endregion
 
         private int count = 0;

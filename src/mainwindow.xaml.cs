@@ -105,7 +105,7 @@ namespace D500point4
         private List<RouterInfo> router_list = new List<RouterInfo>();
         private int socketIndex = 0;
         private int indexOfRouterList = 0;
-        private int Resend_Timers = 3;
+        private int Resend_Times = 3;
         private List<string> deviceNameList = new List<string>();
 
         private CDeviceModule cModule = null;
@@ -114,7 +114,7 @@ namespace D500point4
         /// reset it to true.
         /// </summary>
         private bool Is_Do_DisConnect = true;
-        private System.Timers.Timer timer2 = new System.Timers.Timer(4000);
+        private System.Timers.Timer ackTimer = new System.Timers.Timer(4000);
         private List<RouterInfo> validRouterList = new List<RouterInfo>();
         private int ACK_Times = 0;
         public static bool ConnectionIsNormal = false;
@@ -1694,7 +1694,7 @@ namespace D500point4
                                     // Reset for each device. TCP_Fast_Handler sets it to 0 on the
                                     // first data received, which ends the resend loop in
                                     // TCPCC_Fast_Connect_Handle_Event.
-                                    Resend_Timers = 3;
+                                    Resend_Times = 3;
                                     TCPC.Connect_Handle_Event += TCPCC_Fast_Connect_Handle_Event;
                                     TCPC.Rec_Data_Handle += TCP_Fast_Handler;
                                     TCP_Get_Name_Links.Add(TCPC);
@@ -1724,8 +1724,8 @@ namespace D500point4
         {
             data.isReady = true;
             // Sends the scan and name requests up to three times, 500 ms apart. It stops early
-            // once any reply has set Resend_Timers to 0.
-            for (int i = 0; i < Resend_Timers; i++)
+            // once any reply has set Resend_Times to 0.
+            for (int i = 0; i < Resend_Times; i++)
             {
                 data.sendCMD_scanD500_NET(netRouter, TCPC);
                 data.sendCMD_getDeviceName();
@@ -1735,7 +1735,7 @@ namespace D500point4
 
         private void TCP_Fast_Handler(string IP, byte[] Rec_Data)
         {
-            Resend_Timers = 0;
+            Resend_Times = 0;
             for (int i = 0; i < Rec_Data.Length; i++)
             {
                 recScanByte(Rec_Data[i]);
@@ -1848,11 +1848,11 @@ namespace D500point4
 
                     // A new 4 second ACK timer is made for each connection, once the last one is
                     // disposed, and ACK_Times restarts from 0.
-                    timer2.Dispose();
-                    timer2 = new Timer(4000);
-                    timer2.Elapsed += send_ack;
-                    timer2.AutoReset = true;
-                    timer2.Enabled = true;
+                    ackTimer.Dispose();
+                    ackTimer = new Timer(4000);
+                    ackTimer.Elapsed += send_ack;
+                    ackTimer.AutoReset = true;
+                    ackTimer.Enabled = true;
                     ACK_Times = 0;
 
                     // initTimer closes any older connection check timer, so only one runs.
@@ -1883,7 +1883,7 @@ namespace D500point4
                 edRemotDevIP.Text = "null";
                 device_name.Text = "null";
                 ConnectionIsNormal = false;
-                timer2.Stop();
+                ackTimer.Stop();
             }
         }
 
@@ -1962,7 +1962,7 @@ namespace D500point4
                     {
                         if (cModule != null)
                         {
-                            timer2.Stop();
+                            ackTimer.Stop();
                             cModule.edDisconnected.Visibility = Visibility.Visible;
                             cModule.edDisconnected.Visibility = Visibility.Visible;
                             AlertWindow.show("Disconnected !!");
@@ -2075,7 +2075,7 @@ namespace D500point4
             if (ACK_Times > 5)
             {
                 ConnectionIsNormal = false;
-                timer2.Stop();
+                ackTimer.Stop();
             }
             else
                 data.sendCMD_ack();
@@ -2580,19 +2580,19 @@ namespace D500point4
                         }
                         break;
                     case Final.TYPE_LOADPRESETS:
-                        Timer timer1 = new Timer(1000);
-                        timer1.Elapsed += send_recall;
-                        timer1.AutoReset = false;
-                        timer1.Enabled = true;
+                        Timer presetRecallTimer = new Timer(1000);
+                        presetRecallTimer.Elapsed += send_recall;
+                        presetRecallTimer.AutoReset = false;
+                        presetRecallTimer.Enabled = true;
                         break;
                     case Final.TYPE_LOADDEFAULTPRESET:
-                        // This local hides the field timer2, so the ACK timer keeps running. Both
-                        // this case and 29 only schedule one recall, one second after the device
+                        // A one-shot timer of its own, so the ACK timer keeps running. Both this case
+                        // and TYPE_LOADPRESETS only schedule one recall, one second after the device
                         // reports a preset load.
-                        Timer timer2 = new Timer(1000);
-                        timer2.Elapsed += send_recall;
-                        timer2.AutoReset = false;
-                        timer2.Enabled = true;
+                        Timer defaultPresetRecallTimer = new Timer(1000);
+                        defaultPresetRecallTimer.Elapsed += send_recall;
+                        defaultPresetRecallTimer.AutoReset = false;
+                        defaultPresetRecallTimer.Enabled = true;
                         break;
                     case Final.TYPE_DELETESINGEPRESETS:
                         updatePresetsName();
