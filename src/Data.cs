@@ -40,7 +40,7 @@ namespace D500point4
         public double[] gain = new double[Intervals];
 
         public byte gainIndex = 0;
-        public byte[] invert = new byte[4];
+        public byte[] invert = new byte[CHANELNUM];
 
         public byte isLock = 1;
         public bool isReadEnd = false;
@@ -49,18 +49,18 @@ namespace D500point4
         public CHEdit[] m_ChanelEdit = new CHEdit[CHANELNUM];
         public byte[][] m_chanelName = new byte[CHANELNUM][];
 
-        public byte[][] m_presetName = new byte[25][];
+        public byte[][] m_presetName = new byte[Final.Max_Presets][];
         public byte[] meters = new byte[CHANELNUM];
         public byte[] COMP_Status = new byte[CHANELNUM];
-        public byte[] NoiseGate_bypass = new byte[4];
-        public byte[] noiseGateValueIndex = new byte[4];
+        public byte[] NoiseGate_bypass = new byte[CHANELNUM];
+        public byte[] noiseGateValueIndex = new byte[CHANELNUM];
         public byte[] PIN = new byte[CHANELNUM];
         public int presetLength = 307;
         public byte[] presetsName_byte = new byte[256];
         public string[] presetsName_string = new string[16];
 
         public byte[] receiveAllPresets = new byte[4944];
-        public byte[] receiveSinglePresets = new byte[309];
+        public byte[] receiveSinglePresets = new byte[Final.LEN_SINGLEPRESETS];
         public byte temperature = 20;
         public byte workMode = 0;
         private bool isLinkReady = false;
@@ -86,15 +86,15 @@ namespace D500point4
             for (int n = 0; n < CHANELNUM; n++)
             {
                 m_chanelName[n] = new byte[20];
-                m_ChanelEdit[n] = new CHEdit(10);
+                m_ChanelEdit[n] = new CHEdit(EQNUM);
                 invert[n] = 0;
                 meters[n] = 0;
                 inputChannel[n] = 0;
                 m_ChanelEdit[n].chGain = 59;
             }
-            for (int i = 0; i < 25; i++)
+            for (int i = 0; i < Final.Max_Presets; i++)
             {
-                m_presetName[i] = new byte[20];
+                m_presetName[i] = new byte[Final.Len_PresetName];
             }
             workMode = 0;
             for (int i = 0; i < Intervals; i++)
@@ -214,31 +214,31 @@ namespace D500point4
         {
             byte[] bytePackage = new byte[presetLength - 18];
             int temp = 0;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = inputChannel[i];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = m_ChanelEdit[i].chGain;
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = m_ChanelEdit[i].chMute;
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = (byte) (m_ChanelEdit[i].delayTime/100);
                 bytePackage[temp++] = (byte) (m_ChanelEdit[i].delayTime%100);
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = invert[i];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 for (int n = 0; n < 8; n++)
                 {
@@ -250,12 +250,12 @@ namespace D500point4
                     bytePackage[temp++] = m_ChanelEdit[i].m_eqEdit[n].eq_byPass;
                 }
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = m_ChanelEdit[i].eqAll_bypas;
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = m_ChanelEdit[i].m_eqEdit[9].eq_Filterindex==0?(byte)0: (byte)(m_ChanelEdit[i].m_eqEdit[9].eq_Filterindex+3);
                 bytePackage[temp++] = (byte) (m_ChanelEdit[i].m_eqEdit[9].eq_freqindex/100);
@@ -266,7 +266,7 @@ namespace D500point4
                 bytePackage[temp++] = (byte) (m_ChanelEdit[i].m_eqEdit[8].eq_freqindex%100);
                 bytePackage[temp++] = m_ChanelEdit[i].m_eqEdit[8].eq_byPass;
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = m_ChanelEdit[i].dynLimitData.limit_threshold;
                 bytePackage[temp++] = m_ChanelEdit[i].dynLimitData.limit_ratio;
@@ -279,11 +279,11 @@ namespace D500point4
             bytePackage[temp++] = isLock;
             for (int i = 0; i < 4; i++)
                 bytePackage[temp++] = PIN[i];
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 bytePackage[temp++] = noiseGateValueIndex[i];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
                 bytePackage[temp++] = NoiseGate_bypass[i];
             bytePackage[temp++] = currentFactoryPresetIndex;
             return bytePackage;
@@ -335,7 +335,7 @@ namespace D500point4
 
             if (workMode == 4) //--------------link mode----------
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < CHANELNUM; i++)
                 {
                     eq_index = data[location + 1];
                     m_ChanelEdit[i].m_eqEdit[eq_index].eq_Filterindex = (byte) (data[location + 2]-1);
@@ -364,7 +364,7 @@ namespace D500point4
         {
             if (workMode == 4) //--------------link mode----------
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < CHANELNUM; i++)
                 {
                     m_ChanelEdit[i].eqAll_bypas = data[location + 1];
                 }
@@ -382,8 +382,8 @@ namespace D500point4
         {
             if (package[dataLocation] <= 15)
             {
-                int addr = package[dataLocation]*309;
-                for (int i = 0; i < 309; i++)
+                int addr = package[dataLocation]*Final.LEN_SINGLEPRESETS;
+                for (int i = 0; i < Final.LEN_SINGLEPRESETS; i++)
                 {
                     receiveAllPresets[addr + i] = package[dataLocation + i];
                 }
@@ -421,7 +421,7 @@ namespace D500point4
 
         public void iRead_getSinglePresets(List<byte> package, int dataLocation)
         {
-            for (int i = 0; i < 309; i++)
+            for (int i = 0; i < Final.LEN_SINGLEPRESETS; i++)
             {
                 receiveSinglePresets[i] = package[i + 12];
             }
@@ -431,7 +431,7 @@ namespace D500point4
         {
             if (workMode == 4) //--------------link mode----------
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < CHANELNUM; i++)
                 {
                     eq_index = data[location + 1] == 1 ? 8 : 9;
                     m_ChanelEdit[i].m_eqEdit[eq_index].eq_Filterindex = (byte) (data[location + 2] == 0 ? 0 : data[location + 2] - 3);
@@ -457,7 +457,7 @@ namespace D500point4
             System.Diagnostics.Debug.WriteLine("WorkMode = " + workMode);
             if (workMode == 4) //--------------link mode----------
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < CHANELNUM; i++)
                 {
                     m_ChanelEdit[i].dynLimitData.limit_threshold = data[location + 1];
                     m_ChanelEdit[i].dynLimitData.limit_ratio = data[location + 2];
@@ -503,12 +503,12 @@ namespace D500point4
             {
                 byte noiseGateIndex = data[location + 1];
                 byte noiseGateBypass = data[location + 2];
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < CHANELNUM; i++)
                 {
                     noiseGateValueIndex[i] = noiseGateIndex;
                 }
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < CHANELNUM; i++)
                     NoiseGate_bypass[i] = noiseGateBypass;
             }
             else
@@ -529,29 +529,29 @@ namespace D500point4
             {
                 temp = 11;
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 this.inputChannel[i] = data[temp++];
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].chGain = data[temp++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].chMute = data[temp++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].delayTime = data[temp++]*100 + data[temp++];
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 invert[i] = data[temp++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 for (int j = 0; j < 8; j++)
                 {
@@ -562,11 +562,11 @@ namespace D500point4
                     m_ChanelEdit[i].m_eqEdit[j].eq_byPass = data[temp++];
                 }
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].eqAll_bypas = data[temp++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].m_eqEdit[9].eq_Filterindex = data[temp++]==0?(byte)0:(byte)(data[temp - 1]-3);
                 m_ChanelEdit[i].m_eqEdit[9].eq_freqindex = data[temp++]*100 + data[temp++];
@@ -575,7 +575,7 @@ namespace D500point4
                 m_ChanelEdit[i].m_eqEdit[8].eq_freqindex = data[temp++]*100 + data[temp++];
                 m_ChanelEdit[i].m_eqEdit[8].eq_byPass = data[temp++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 m_ChanelEdit[i].dynLimitData.limit_threshold = data[temp++];
                 m_ChanelEdit[i].dynLimitData.limit_ratio = data[temp++];
@@ -592,11 +592,11 @@ namespace D500point4
                     PIN[i] = data[temp++];
                 else temp++;
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 noiseGateValueIndex[i] = data[temp++];
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
                 NoiseGate_bypass[i] = data[temp++];
 
             currentFactoryPresetIndex = data[temp++];
@@ -620,7 +620,7 @@ namespace D500point4
             {
                 wasLinkMode = true;
                 LinkTimer.Enabled = true;
-                for (int i = 1; i < 4; i++)
+                for (int i = 1; i < CHANELNUM; i++)
                 {
                     m_ChanelEdit[i].chGain = m_ChanelEdit[0].chGain;
                     m_ChanelEdit[i].chMute = m_ChanelEdit[0].chMute;
@@ -769,7 +769,7 @@ namespace D500point4
 
         public void resetData()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CHANELNUM; i++)
             {
                 setUser_EQFlat(i);
                 m_ChanelEdit[i].dynLimitData.limit_attack = 8;
@@ -1087,7 +1087,7 @@ namespace D500point4
                     data[3] = 0;
                     data[4] = (byte) int.Parse(ri.RouterAddr.Substring(3));
                 } 
-                CMDSender.sendCMD_SCAND500(data, (Cilent) nc, devProvision);
+                CMDSender.sendCMD_SCAND500(data, nc, devProvision);
                 isReady = false;
             }
         }
@@ -1198,22 +1198,19 @@ namespace D500point4
         public void setPresetName(int pindex, string strname)
         {
             byte[] temBytes = UtilCover.stringToBytes(strname, 16);
-            Array.Clear(m_presetName[pindex], 0, 20);
+            Array.Clear(m_presetName[pindex], 0, Final.Len_PresetName);
             Array.Copy(temBytes, m_presetName[pindex], temBytes.Length);
         }
 
         public void setUser_EQFlat(int chindex)
         {
-            int eqindex;
-            eqindex = 10;
-            
             string s = "";
             for (int i = 0; i < CFinal.inital_freq_ary.Length; i++)
             {
                 s += CFinal.inital_freq_ary[i] + ",";
             }
             Console.WriteLine(s);
-            for (byte i = 0; i < eqindex; i++)
+            for (byte i = 0; i < EQNUM; i++)
             {
                 m_ChanelEdit[chindex].m_eqEdit[i].eq_byPass = 0;
                 m_ChanelEdit[chindex].m_eqEdit[i].eq_Filterindex = 0;
@@ -1375,7 +1372,7 @@ namespace D500point4
         }
         private void initAllPresetName()
         {
-            for (int i = 0; i < 25; i++)
+            for (int i = 0; i < Final.Max_Presets; i++)
             {
                 setPresetName(i, Final.Empty_Presets);
             }
