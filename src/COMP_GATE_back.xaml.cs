@@ -53,7 +53,7 @@ namespace D500point4
             myPath.Stroke = brush;
             myPath.StrokeThickness = thickness;
 
-            myPath.Data = (Geometry)lineGeometry;
+            myPath.Data = lineGeometry;
 
             Draw_back.Children.Add(myPath);
         }

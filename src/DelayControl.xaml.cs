@@ -73,7 +73,7 @@ namespace D500point4
         /// <summary>
         /// 声明依赖属性（延时开关）
         /// </summary>
-        public static readonly DependencyProperty delayByPasProperty = DependencyProperty.Register("delayByPas", typeof(byte), typeof(DelayControl), new PropertyMetadata((byte)defalutBypas));
+        public static readonly DependencyProperty delayByPasProperty = DependencyProperty.Register("delayByPas", typeof(byte), typeof(DelayControl), new PropertyMetadata(defalutBypas));
         /// <summary>
         /// 声明依赖属性（最大延时）
         /// </summary>
@@ -179,7 +179,7 @@ namespace D500point4
                     {
                         str = str.Remove(str.Length - 1, 1);
                         Double.TryParse(str, out value);
-                        value = (double)value * 1000;
+                        value = value * 1000;
                     }
                 }
                 values[i] = value;
@@ -388,7 +388,7 @@ namespace D500point4
                     str += ".";
                 str += num[i];
             }
-            return str.ToString();
+            return str;
         }
 
         #region 波门delay滑块

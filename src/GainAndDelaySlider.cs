@@ -188,8 +188,8 @@ namespace D500point4
 
             double width, height;
 
-            width = (double)this.ActualWidth;
-            height = (double)this.ActualHeight;
+            width = this.ActualWidth;
+            height = this.ActualHeight;
 
             // A default Pen has no brush, so the background fills without an outline.
             dc.DrawRectangle(this.BackBrush, new System.Windows.Media.Pen(), new System.Windows.Rect(0, 0, width, height));
@@ -197,19 +197,19 @@ namespace D500point4
             double ratio = 0;   //  height/width
             double slope=0;
 
-            ratio = (double)height / width;
+            ratio = height / width;
 
             // Position 5 gives ratio 2.0 and slope 0.5, half the rise of the 1:1 diagonal above
             // the knee.
-            slope = (double)1.0 / dynRatioTable[dp_gdRatioPos];
+            slope = 1.0 / dynRatioTable[dp_gdRatioPos];
             // Pixels per threshold step: height 100 over max 50 gives 2.
-            double ratio_threshold = ((double)height / dp_gdThresholdMax);
+            double ratio_threshold = (height / dp_gdThresholdMax);
            
             
 
             // WPF y grows downward. Position 10 of 50 on height 100 gives (50 - 10) * 2 = 80, so
             // the knee sits 20 px above the bottom.
-            double thresholdInDraw = (double)(dp_gdThresholdMax - dp_gdThresholdPos) * ratio_threshold;
+            double thresholdInDraw = (dp_gdThresholdMax - dp_gdThresholdPos) * ratio_threshold;
 
             
             

@@ -38,8 +38,8 @@ namespace D500point4
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if(inputTB.Text.ToString() != string.Empty && ok)
-                win.setDevicName(inputTB.Text.ToString());
+            if(inputTB.Text != string.Empty && ok)
+                win.setDevicName(inputTB.Text);
             // Enable
             win.deviceName_view.IsEnabled = true;
             win.device_name.IsEnabled = true;

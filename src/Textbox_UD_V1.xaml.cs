@@ -233,7 +233,7 @@ namespace D500point4
         }
         public void Textbox_Width_Change()
         {
-            Text_Value.Width = (Double)Textbox_Width;
+            Text_Value.Width = Textbox_Width;
         }
         #endregion
         #region Is_Enter_By_Key

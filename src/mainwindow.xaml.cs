@@ -394,7 +394,7 @@ namespace D500point4
             // Posted to the dispatcher so the method can be called from any thread.
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
             {
-                int vindex = (int) data.noiseGateValueIndex[currentchindex];
+                int vindex = data.noiseGateValueIndex[currentchindex];
                 noiseGate.Value =vindex;
                 GATE_Threshold_Textbox_UD_V1.Show_Num = vindex;
 
@@ -1389,8 +1389,8 @@ namespace D500point4
 
         private void convertNetScanData(byte[] Package)
         {
-            int destid = (Package[5] * 100 + (int)Package[6]);
-            int cmdID = (Package[9] * 100 + (int)Package[10]);
+            int destid = (Package[5] * 100 + Package[6]);
+            int cmdID = (Package[9] * 100 + Package[10]);
 
             switch (cmdID)
             {
@@ -2209,9 +2209,9 @@ namespace D500point4
             ACK_Times = 0;
             // IDs are two bytes combined as high * 100 + low, e.g. 0x00, 0x0F gives command 15
             // (recall) and 0x00, 0x63 gives 99.
-            int destid = (Package[5] * 100 + (int)Package[6]);
-            int cmdID = (Package[9] * 100 + (int)Package[10]);
-            int pkLen = (Package[3] * 100 + (int)Package[4]);
+            int destid = (Package[5] * 100 + Package[6]);
+            int cmdID = (Package[9] * 100 + Package[10]);
+            int pkLen = (Package[3] * 100 + Package[4]);
 
             int dataLocation = 11;
 
@@ -2726,7 +2726,7 @@ namespace D500point4
                     double[] arry = new double[noiseGateValue.Length];
                     for(int i = 0;i < arry.Length; i++)
                     {
-                        double ele = 0-(double)(noiseGateValue[i]);
+                        double ele = 0 - noiseGateValue[i];
                         arry[i] = ele;                     
                     }
                     SC.Value = StrToInt(text, SC.Value, arry);
