@@ -187,23 +187,23 @@ namespace D500point4
             return values;
         }
 
-        public String caculateDelayStr(int xdelay, byte flag)
+        public String caculateDelayStr(int xdelay, byte unit)
         {
             // Temperature is read on every call, so distances follow its current value. Speed of
             // sound is 331.3 + 0.606·T m/s; at 15.5 °C that is 340.69 m/s.
             temperature = data.temperature;
             // Position 3000 gives 62.4 ms.
             double DelayCur = DELAY_CONST_MS * xdelay;
-            if (flag == 0)
+            if (unit == 0)
             {
                 //不需要计算距离
             }
-            else if (flag == 1)//计算是自然距离
+            else if (unit == 1)//计算是自然距离
             {
                 // 62.4 ms at 15.5 °C gives 0.0624 s × 340.69 m/s = 21.26 m.
                 DelayCur =  (DelayCur / 1000) * (331.3 + 0.606 * temperature);
             }
-            else if (flag == 2)//计算英尺距离
+            else if (unit == 2)//计算英尺距离
             {
                 DelayCur = (DelayCur / 1000) * (331.3 + 0.606 * temperature);
                 // Metres to feet: 21.26 m gives about 69.75 ft.

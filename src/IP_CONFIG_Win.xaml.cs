@@ -56,7 +56,7 @@ namespace D500point4
         /// </summary>
         public MainWindow MW;
         public RouterInfo RI;
-        public int flag = 0;
+        public int checkResult = 0;
         /// <summary>
         /// Written by the reply handler and read by the sending task, which stops resending once it
         /// is true.
@@ -300,32 +300,32 @@ namespace D500point4
             if (AlertWindow.AlertWindowResult.No == AlertWindow.ShowYesNo("", "When changing device IP, it will disconnect, is continue?"))
                 return;
 
-            flag = CheckData();
-            if (flag == EMPTY)
+            checkResult = CheckData();
+            if (checkResult == EMPTY)
             {
                 MessageBox.Show(Const.lanType == Const.Chinese ? ZH_IP_NOT_EMP : EN_IP_NOT_EMP, DEF_WARN);
             }
-            else if (flag == NOT_IN_127)
+            else if (checkResult == NOT_IN_127)
             {
                 MessageBox.Show(Const.lanType == Const.Chinese ? ZH_NOT_IN_127 : EN_NOT_IN_127, DEF_WARN);
             }
-            else if (flag == NOT_IN_RANGE)
+            else if (checkResult == NOT_IN_RANGE)
             {
                 MessageBox.Show(Const.lanType == Const.Chinese ? ZH_NOT_IN_RANGE : EN_NOT_IN_RANGE, DEF_WARN);
             }
-            else if (flag == OUT_254_RANGE)
+            else if (checkResult == OUT_254_RANGE)
             {
                 MessageBox.Show(Const.lanType == Const.Chinese ? ZH_NOT_254 : EN_NOT_254, DEF_WARN);
             }
-            else if (flag == OUT_255_RANGE)
+            else if (checkResult == OUT_255_RANGE)
             {
                 MessageBox.Show(Const.lanType == Const.Chinese ? ZH_NOT_MASK_255 : EN_NOT_MASK_255, DEF_WARN);
             }
-            else if (flag == MAC_EMPTY)
+            else if (checkResult == MAC_EMPTY)
             {
                 MessageBox.Show(Const.lanType == Const.Chinese ? ZH_MAC_NOT_EMP : EN_MAC_NOT_EMP, DEF_WARN);
             }
-            else if (flag == MAC_WARN_INPUT)
+            else if (checkResult == MAC_WARN_INPUT)
             {
                 MessageBox.Show(Const.lanType == Const.Chinese ? ZH_MAC_WARN : EN_MAC_WARN, DEF_WARN);
             }
