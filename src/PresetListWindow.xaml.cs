@@ -147,10 +147,10 @@ namespace D500point4
             }));
         }
 
-        private const int dpresetsAccount = 8;
+        private const int dpresetsCount = 8;
         private int dselectedIndex = 0;
         private int selectedIndex = 0;
-        private bool selectAllFlag = true;
+        private bool isSingleSelect = true;
         private Border[] borders;
         private TextBlock[] cancel_Btns;
         private TextBlock[] confirm_Btns;
@@ -159,10 +159,10 @@ namespace D500point4
         private MainWindow mainWin;
         public List<byte[]> sendPresetList = new List<byte[]>();
         private List<string> old_presetsNames;
-        private Border[] dborders = new Border[dpresetsAccount];
-        private bool[] dpresetsIsSelect = new bool[dpresetsAccount];
-        private TextBlock[] dselect_tbs = new TextBlock[dpresetsAccount];
-        private TextBlock[] dunselect_tbs = new TextBlock[dpresetsAccount];
+        private Border[] dborders = new Border[dpresetsCount];
+        private bool[] dpresetsIsSelect = new bool[dpresetsCount];
+        private TextBlock[] dselect_tbs = new TextBlock[dpresetsCount];
+        private TextBlock[] dunselect_tbs = new TextBlock[dpresetsCount];
         private bool[] presetsIsSelect;
         private TextBox[] presetsName_tbs;
         private TextBlock[] select_tbs;
@@ -191,7 +191,7 @@ namespace D500point4
             old_presetsNames = new List<string>();
             presetsIsSelect = new bool[16];
 
-            for (int i = 0; i < dpresetsAccount; i++)
+            for (int i = 0; i < dpresetsCount; i++)
             {
                 // Element names must match the XAML exactly. FindName returns null for a missing
                 // name, which fails on first use below.
@@ -375,13 +375,13 @@ namespace D500point4
         }
 
         /// <summary>
-        /// tag true shows the cancel and confirm marks. tag false drops any unconfirmed edit by
-        /// restoring the last confirmed name and locks the box.
+        /// isChanging true shows the cancel and confirm marks. isChanging false drops any
+        /// unconfirmed edit by restoring the last confirmed name and locks the box.
         /// </summary>
-        private void changingPresetName(int index, bool tag)
+        private void changingPresetName(int index, bool isChanging)
         {
 
-            if (tag)
+            if (isChanging)
             {
                 cancel_Btns[index].Visibility = Visibility.Visible;
                 confirm_Btns[index].Visibility = Visibility.Visible;
@@ -475,9 +475,9 @@ namespace D500point4
 
         private void Border_MouseEnter(object sender, MouseEventArgs e)
         {
-            // selectAllFlag is true in single-select mode. While all rows are selected it is
-            // false, and hover and click on rows do nothing.
-            if (selectAllFlag)
+            // While all rows are selected isSingleSelect is false, and hover and click on rows do
+            // nothing.
+            if (isSingleSelect)
             {
                 var border = sender as Border;
                 border.Background = new SolidColorBrush(Color.FromRgb(0, 169, 157));
@@ -494,7 +494,7 @@ namespace D500point4
 
         private void Border_MouseLeave(object sender, MouseEventArgs e)
         {
-            if (selectAllFlag)
+            if (isSingleSelect)
             {
 
                 var border = sender as Border;
@@ -515,7 +515,7 @@ namespace D500point4
         private void Border_MouseUp(object sender, MouseButtonEventArgs e)
         {
            
-            if (selectAllFlag == true)
+            if (isSingleSelect == true)
             {
                 var border = sender as Border;
                 int index = Int32.Parse(border.Tag.ToString()) - 1;
@@ -549,10 +549,10 @@ namespace D500point4
 
         //Single preset Border
         #region borderEvent
-        private void isDSelectedSingleBorder(int index, bool isUnselected)
+        private void isDSelectedSingleBorder(int index, bool isSelected)
         {
             // true selects the row, false clears it.
-            if (isUnselected == true)
+            if (isSelected == true)
             {
                 // dLoad_Click loads the preset at dselectedIndex, so it must point at the row just
                 // selected.
@@ -564,7 +564,7 @@ namespace D500point4
                 dborders[index].Background = new SolidColorBrush(Color.FromRgb(0, 169, 157));
                 dLoad.Visibility = Visibility.Visible;
                 // Keeps at most one factory row selected.
-                for (int i = 0; i < dpresetsAccount; i++)
+                for (int i = 0; i < dpresetsCount; i++)
                 {
                     if (i != index)
                     {
@@ -591,7 +591,7 @@ namespace D500point4
 
 
         //Single preset Border
-        private void isSelectedSingleBorder(int index, bool isUnselected)
+        private void isSelectedSingleBorder(int index, bool isSelected)
         {
             // -1 only hides the single-preset buttons and touches no row. It is used when toggling
             // select-all.
@@ -605,7 +605,7 @@ namespace D500point4
             }
             else
             {
-                if (isUnselected == true)
+                if (isSelected == true)
                 {
                     // Every single-preset command reads selectedIndex, so it must be set before
                     // those buttons are shown.
@@ -643,7 +643,7 @@ namespace D500point4
         {
             // Hides the single-preset buttons before the multi-preset ones are shown.
             isSelectedSingleBorder(-1, false);
-            if (selectAllFlag == true)
+            if (isSingleSelect == true)
             {
                 importAllBtn.Visibility = Visibility.Visible;
                 exportAllBtn.Visibility = Visibility.Visible;
@@ -662,7 +662,7 @@ namespace D500point4
                     }
                 }
 
-                selectAllFlag = false;
+                isSingleSelect = false;
             }
             else
             {
@@ -677,7 +677,7 @@ namespace D500point4
                     borders[i].Background.Opacity = 0.9;
                     presetsIsSelect[i] = false;
                 }
-                selectAllFlag = true;
+                isSingleSelect = true;
             }
         }
 
