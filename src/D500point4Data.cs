@@ -45,7 +45,7 @@ namespace D500point4
 		public byte[] invert = new byte[4];
 		public byte[] meters = new byte[4];
 		public byte[][] m_presetName = new byte[25][];
-        private bool tag = false;
+        private bool wasLinkMode = false;
         
         public byte[] copydata = new byte[70];
 
@@ -527,9 +527,9 @@ namespace D500point4
 			this.workMode = data [location++];
             if (workMode == 4)
             {
-                // tag marks that linked mode was active, so the next non-4 mode can run the
-                // one-time unlink step below.
-                tag = true;
+                // wasLinkMode marks that linked mode was active, so the next non-4 mode can run
+                // the one-time unlink step below.
+                wasLinkMode = true;
                 LinkTimer.Enabled = true;
                 //GAIN MUTE DELAY INVERT EQ(exclude eqindex 8、9) LIMIT：一致拷贝，不然会出现不同步
                 for (int i = 1; i < 4; i++)
@@ -570,11 +570,11 @@ namespace D500point4
                     NoiseGate_bypass[i] = NoiseGate_bypass[0];
                 }
             }
-            else if(tag)
+            else if(wasLinkMode)
             {
                 // On leaving linked mode, channel 0 takes the EQ bands 0-7 of channel 1. Crossover
                 // and the other settings are left as they are.
-                tag = false;
+                wasLinkMode = false;
                 //EQ(exclude eqindex 8、9)
                 for (int j = 0; j < 8; j++)
                 {

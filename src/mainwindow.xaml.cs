@@ -665,7 +665,7 @@ namespace D500point4
 
         #endregion cEQController
 
-        #region mete
+        #region meter
         //***************************************************METER***************************************************//
         private void updateMeter_fromData()
         {
