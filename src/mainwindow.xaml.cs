@@ -357,9 +357,9 @@ namespace D500point4
         {
             compressorControl.glimtData.copyLimitData( data.m_ChanelEdit[chindex].dynLimitData);
             compressorControl.refreshControl();
-            LimitEdit temple = new LimitEdit();
-            temple.copyLimitData(data.m_ChanelEdit[chindex].dynLimitData);
-            compressorShow.setLimitData_fresh(temple);
+            LimitEdit limitCopy = new LimitEdit();
+            limitCopy.copyLimitData(data.m_ChanelEdit[chindex].dynLimitData);
+            compressorShow.setLimitData_fresh(limitCopy);
             bool enable = !compressorControl.bypasBtn.IsSelected;
             compressorControl.threSpin.IsEnabled = enable;
             compressorControl.ratioSpin.IsEnabled = enable;
@@ -596,23 +596,23 @@ namespace D500point4
                 if (pkindex >= 0 && data != null)
                 {
                     chindex = currentchindex;
-                    EQEdit ttemp = new EQEdit();
-                    ttemp.copyEQ(data.m_ChanelEdit[chindex].m_eqEdit[pkindex]);
+                    EQEdit editedBand = new EQEdit();
+                    editedBand.copyEQ(data.m_ChanelEdit[chindex].m_eqEdit[pkindex]);
                     // freqindex -101 marks a Q change, and qindex -100 marks a frequency and gain
                     // drag. Any other pairing sends the band unchanged.
                     if (freqindex == -101 && qindex != -100)
                     {
-                        ttemp.eq_qfactorindex = (byte)qindex;
+                        editedBand.eq_qfactorindex = (byte)qindex;
                     }
                     else if (freqindex != -101 && qindex == -100)
                     {
-                        ttemp.eq_freqindex = freqindex;
-                        ttemp.eq_gainindex = (byte)gaindex;
+                        editedBand.eq_freqindex = freqindex;
+                        editedBand.eq_gainindex = (byte)gaindex;
                     }
 
                     if (gCilent().isConnected())
                     {
-                        data.sendCMD_eq(chindex, pkindex, ttemp);
+                        data.sendCMD_eq(chindex, pkindex, editedBand);
                     }
                     else
                     {
@@ -1211,7 +1211,7 @@ namespace D500point4
         }
         public void Search_TCP_Net_Card()
         {
-            List<Byte> Dates = new List<byte>()
+            List<Byte> searchFrame = new List<byte>()
             {
                 0x01,0x02,
                 0x00,0x0C,
@@ -1226,7 +1226,7 @@ namespace D500point4
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    Udp_Broadcast.Udp_broadcast.Send_Data_To_All(Dates.ToArray());
+                    Udp_Broadcast.Udp_broadcast.Send_Data_To_All(searchFrame.ToArray());
                     Thread.Sleep(500);
                 }
             });
