@@ -2216,7 +2216,7 @@ namespace D500point4
             int dataLocation = 11;
 
             // Each case stores the payload in Data and then posts the command ID through
-            // sendMSG_NOTE. The case with the same number in WindowMsg_receiverWndProc then
+            // sendMSG_NOTE. The case with the same TYPE_ name in WindowMsg_receiverWndProc then
             // refreshes the controls.
             switch (cmdID)
             {
@@ -2450,8 +2450,8 @@ namespace D500point4
         private void WindowMsg_receiverWndProc(object sender, MessageEventArgs e)
         {
             // D500point4_MSG_Transfer is the message that sendMSG_NOTE posts. preWph carries the
-            // command ID from convertData, so each case here matches the case with the same number
-            // there.
+            // command ID from convertData, so each case here matches the case with the same TYPE_
+            // name there.
             if (e.Message == Final.D500point4_MSG_Transfer)//background send the note.
             {
                 COPYDATASTRUCT revVal = new COPYDATASTRUCT();
